@@ -29,7 +29,7 @@ namespace WebToolStarter
         /// <summary>
         /// Java実行ファイル
         /// </summary>
-        private const string JAVA_EXE = "jre\\bin\\java.exe";
+        private static readonly string JAVA_EXE = Path.Combine("jre", "bin", "java.exe");
 
         /// <summary>
         /// 通信タイムアウト秒

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 
 namespace WebToolStarter
 {
@@ -14,9 +15,9 @@ namespace WebToolStarter
         /// <returns>区切り文字を調整したフォルダパス</returns>
         public static string AdjustPath(string path)
         {
-            if (!path.EndsWith("\\"))
+            if (!path.EndsWith(Path.DirectorySeparatorChar.ToString()))
             {
-                path += "\\";
+                path += Path.DirectorySeparatorChar;
             }
             return path;
         }
