@@ -79,9 +79,12 @@ namespace WebToolStarter
                 XAttribute xa1 = xe2.Attribute(Properties.Resources.JNLP_MAINCLASS);
                 text += " \"" + EscapeArgument(xa1.Value) + "\"";
 
-                // 引数を設定
+                // 引数を設定（引数要素がない場合は設定しない）
                 XElement xe3 = xe2.Element(Properties.Resources.JNLP_ARGUMENT);
-                text += " \"" + EscapeArgument(xe3.Value) + "\"";
+                if (xe3 != null)
+                {
+                    text += " \"" + EscapeArgument(xe3.Value) + "\"";
+                }
             }
             catch
             {

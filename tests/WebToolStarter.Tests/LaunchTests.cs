@@ -120,6 +120,11 @@ namespace WebToolStarter.Tests
                 " -D\"jnlp.IP ADDRESS\"=\"127.0.0.1\" -D\"jnlp.text\"=\"say \\\"hi\\\" C:\\\\\"" +
                 " -cp \"Download\\tool.jar\" \"Main\" \"a b\"",
                 JnlpParser.CreateParameter(jnlp, "Download\\tool.jar", "127.0.0.1"));
+
+            // 引数要素のないアプリケーションは引数なしで起動する
+            Assert.Equal(
+                " -cp \"tool.jar\" \"Main\"",
+                JnlpParser.CreateParameter("<jnlp><resources/><application-desc main-class=\"Main\"/></jnlp>", "tool.jar", "127.0.0.1"));
         }
     }
 }
