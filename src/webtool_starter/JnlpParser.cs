@@ -48,16 +48,16 @@ namespace WebToolStarter
 
             try
             {
-                XElement xelement = XDocument.Parse(jnlpString).Element(Properties.Resources.JNLP);
+                XElement jnlp = XDocument.Parse(jnlpString).Element(Properties.Resources.JNLP);
 
                 // 起動要素
-                foreach (XElement kid in xelement
+                foreach (XElement property in jnlp
                         .Element(Properties.Resources.JNLP_RESOURCES)
                             .Elements(Properties.Resources.JNLP_RESOURCES_PROPERTY))
                 {
                     // 属性要素
-                    XAttribute xname = kid.Attribute(Properties.Resources.JNLP_NAME);
-                    XAttribute xvalue = kid.Attribute(Properties.Resources.JNLP_VALUE);
+                    XAttribute xname = property.Attribute(Properties.Resources.JNLP_NAME);
+                    XAttribute xvalue = property.Attribute(Properties.Resources.JNLP_VALUE);
 
                     // IPアドレスに置き換え
                     if (xname.Value == "jnlp.IP ADDRESS")
@@ -73,17 +73,17 @@ namespace WebToolStarter
                 // 起動JarファイルをCPに設定
                 text += " -cp \"" + EscapeArgument(runFile) + "\"";
 
-                XElement xe2 = xelement.Element(Properties.Resources.JNLP_APPLICATION);
+                XElement application = jnlp.Element(Properties.Resources.JNLP_APPLICATION);
 
                 // 起動メインクラスを設定
-                XAttribute xa1 = xe2.Attribute(Properties.Resources.JNLP_MAINCLASS);
-                text += " \"" + EscapeArgument(xa1.Value) + "\"";
+                XAttribute mainClass = application.Attribute(Properties.Resources.JNLP_MAINCLASS);
+                text += " \"" + EscapeArgument(mainClass.Value) + "\"";
 
                 // 引数を設定（引数要素がない場合は設定しない）
-                XElement xe3 = xe2.Element(Properties.Resources.JNLP_ARGUMENT);
-                if (xe3 != null)
+                XElement argument = application.Element(Properties.Resources.JNLP_ARGUMENT);
+                if (argument != null)
                 {
-                    text += " \"" + EscapeArgument(xe3.Value) + "\"";
+                    text += " \"" + EscapeArgument(argument.Value) + "\"";
                 }
             }
             catch
