@@ -32,7 +32,7 @@ namespace WebToolStarter
         {
             if (URLHistory == null)
             {
-                URLHistory = new WebToolStarter.History(file, limit);
+                URLHistory = new History(file, limit);
             }
 
             if (File.Exists(URLHistory.file))

@@ -124,8 +124,8 @@ namespace WebToolStarter
                 string dlurl = JnlpParser.GetJarFileName(jnlp);
 
                 // ローカル保存ファイル名(一時IDをつけたもの)
-                string strunid = Tools.GetUniqueFileName(Path.GetFileNameWithoutExtension(dlurl), Path.GetExtension(dlurl));
-                string localfile = Tools.AdjustPath(localpath) + strunid;
+                string uniqueName = Tools.GetUniqueFileName(Path.GetFileNameWithoutExtension(dlurl), Path.GetExtension(dlurl));
+                string localfile = Tools.AdjustPath(localpath) + uniqueName;
 
                 // Jarファイル取込み（引数のURLより、相対パスでダウンロードする）
                 DownloadFile(url, dlurl, localfile);
@@ -152,7 +152,7 @@ namespace WebToolStarter
                 // JavaWebStart起動
                 StartJavaApp(param);
                 if (this.cbProgress != null) { this.cbProgress(5, null); }
-                System.Threading.Thread.Sleep(WAIT_COMPLETE_START);
+                Thread.Sleep(WAIT_COMPLETE_START);
                 if (this.cbSuccess != null) { this.cbSuccess(); }
             }
             // キャンセルの時
@@ -354,7 +354,7 @@ namespace WebToolStarter
 
                 // 正常時
                 using (Stream readstrm = webres.GetResponseStream())
-                using (System.IO.FileStream writestrm = new System.IO.FileStream(SaveFile, FileMode.Create, FileAccess.Write))
+                using (FileStream writestrm = new FileStream(SaveFile, FileMode.Create, FileAccess.Write))
                 {
                     byte[] buf = new byte[4096];
                     int size;
@@ -397,7 +397,7 @@ namespace WebToolStarter
             }
             catch
             {
-                throw new System.Net.WebException("NameResolutionFailure.", WebExceptionStatus.NameResolutionFailure);
+                throw new WebException("NameResolutionFailure.", WebExceptionStatus.NameResolutionFailure);
             }
             finally
             {
